@@ -15,6 +15,9 @@ namespace Example
             string error;
             int login = comis.ProgramLogin(new object[] { args[2], args[3] }, out dataOut, out error);
             Console.WriteLine("ProgramLogin: " + login + " " + error);
+            // A refused login returns 1; a transport failure returns 0 with the error text.
+            if (login != 0 || !string.IsNullOrEmpty(error))
+                return;
             Console.WriteLine("BuscarFechaServidor: " + comis.BuscarFechaServidor());
             Console.WriteLine("Generic: " + comis.Generic(new object[] { "NM", 1 }, out dataOut) + " " + string.Join(",", (object[])dataOut));
             Console.WriteLine("EjecutarSQL: " + comis.EjecutarSQL(new object[] { "SELECT 1" }, out dataOut, out error) + " " + string.Join(",", (object[])dataOut));

@@ -615,25 +615,28 @@ namespace KNmComisBD
         /// <summary>
         /// This rebuilds the channel from the stored address values and then replays the last
         /// login. It depends on Set_Appserver and ProgramLogin having been called earlier on this
-        /// instance. A login result of 1 raises the server's error text as a COM error.
+        /// instance. A login result of 1 raises the server's error text as a COM error, and a
+        /// transport failure of the login raises its text.
         /// </summary>
         private void InicializaServer()
         {
             Set_Appserver(g_valueA, g_valueB);
-            // Transport failures inside ProgramLogin return 0 without throwing, so in that case
-            // this check passes and the retry proceeds on the new channel.
-            if (ProgramLogin(g_data_in, out g_data_out, out g_Txterror) == 1)
+            // Transport failures inside ProgramLogin return 0 with the placeholder output 0, so
+            // that output stops the retry as well.
+            if (ProgramLogin(g_data_in, out g_data_out, out g_Txterror) == 1 || g_data_out is int)
                 throw new COMException(g_Txterror);
         }
 
         /// <summary>
         /// The values are kept so that InicializaServer can rebuild the channel with the same
-        /// arguments. Calling this replaces the channel without closing the previous one.
+        /// arguments. Calling this aborts the previous channel and replaces it.
         /// </summary>
         public void Set_Appserver(string valueA, string valueB)
         {
             g_valueA = valueA;
             g_valueB = valueB;
+            if (com != null)
+                ((IClientChannel)com).Abort();
             com = new ServiceWrapper<IKNmComisWCF>(valueA, valueB).Channel;
         }
 

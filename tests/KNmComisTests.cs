@@ -55,7 +55,7 @@ public class KNmComisTests : IDisposable
     }
 
     [Fact]
-    public void Job1_ProgramLogin_AbreSesion()
+    public void ProgramLogin_AbreSesion()
     {
         Assert.Equal(0, Login("ADMIN"));
         Assert.Equal(new object[] { "ADMIN", "clave" }, (object[])g_out);
@@ -71,7 +71,7 @@ public class KNmComisTests : IDisposable
     }
 
     [Fact]
-    public void Job2_LeeDatosDelProveedor()
+    public void LeeDatosDelProveedor()
     {
         Login("ADMIN");
         object parametros = new object[] { "A", 2 };
@@ -85,7 +85,7 @@ public class KNmComisTests : IDisposable
     }
 
     [Fact]
-    public void Job3_EscribeDatosDelProveedor()
+    public void EscribeDatosDelProveedor()
     {
         Login("ADMIN");
         int errores;
@@ -98,7 +98,7 @@ public class KNmComisTests : IDisposable
     }
 
     [Fact]
-    public void Job4_LlamadasComunesLleganAlServidor()
+    public void LlamadasComunesLleganAlServidor()
     {
         Login("ADMIN");
         StringWriter salida = new StringWriter();
@@ -124,7 +124,7 @@ public class KNmComisTests : IDisposable
     }
 
     [Fact]
-    public void Job5_OperacionesPersonalizadas()
+    public void OperacionesPersonalizadas()
     {
         Login("ADMIN");
         object[] entrada = { "SELECT 1", 5 };
@@ -175,7 +175,7 @@ public class KNmComisTests : IDisposable
     }
 
     [Fact]
-    public void Job6_ReconectaYVuelveAIniciarSesion()
+    public void ReconectaYVuelveAIniciarSesion()
     {
         Login("ADMIN");
         foreach (Func<object> llamada in LlamadasQueReconectan())
@@ -187,7 +187,7 @@ public class KNmComisTests : IDisposable
     }
 
     [Fact]
-    public void Job6_LoginRechazadoAlReconectar_LanzaCOMException()
+    public void LoginRechazadoAlReconectar_LanzaCOMException()
     {
         Login("");
         Reiniciar();
@@ -196,7 +196,7 @@ public class KNmComisTests : IDisposable
     }
 
     [Fact]
-    public void Job7_FallaDelServidor_LlegaComoCOMException()
+    public void FallaDelServidor_LlegaComoCOMException()
     {
         foreach (Func<object> llamada in LlamadasQueReconectan())
             Assert.StartsWith(SinSesion, Assert.Throws<COMException>(() => llamada()).Message);
@@ -206,7 +206,7 @@ public class KNmComisTests : IDisposable
     }
 
     [Fact]
-    public void Job7_LlamadasQueNoReconectan_LanzanCOMException()
+    public void LlamadasQueNoReconectan_LanzanCOMException()
     {
         foreach (Action llamada in LlamadasSinReconexion())
         {
@@ -220,7 +220,7 @@ public class KNmComisTests : IDisposable
     }
 
     [Fact]
-    public void Job8_Dispose_CierraOAbortaElCanal()
+    public void Dispose_CierraOAbortaElCanal()
     {
         Login("ADMIN");
         g_comis.Dispose();

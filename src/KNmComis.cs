@@ -94,7 +94,7 @@ namespace KNmComisBD
 
             object[] Parametros;
 
-            if ((Params is Object[]) && !(Params is DBNull))
+            if (Params is Object[])
                 Parametros = (Object[])Params;
             else
             {
@@ -432,8 +432,7 @@ namespace KNmComisBD
             try
             {
                 Object[] pData = (Object[])pDataIN;
-                int pIntRMT = com.GenerarRMT(pData);
-                return pIntRMT;
+                return com.GenerarRMT(pData);
             }
             catch (FaultException ex)
             {
